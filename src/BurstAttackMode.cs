@@ -1,0 +1,6 @@
+public enum BurstAttackMode
+{
+    None,
+    BurstAttack,
+    SuperBurstAttack
+}

@@ -1,0 +1,6 @@
+public enum EnemyAimType
+{
+    AimAtPlayer,
+    FixedDirection,
+    RandomRange
+}

@@ -1,0 +1,9 @@
+public enum EnemyBulletPattern
+{
+    Normal,
+    Random,
+    IrregularFan,
+    PauseThenHoming,
+    Spiral,
+    BurstSplit
+}

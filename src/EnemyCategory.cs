@@ -1,0 +1,7 @@
+public enum EnemyCategory
+{
+    Common,
+    Normal,
+    MidBoss,
+    Boss
+}

@@ -1,0 +1,7 @@
+public enum EnemyDestroySeType
+{
+    Normal,
+    Small,
+    Medium,
+    Big
+}

@@ -1,0 +1,8 @@
+public enum EnemyMovePattern
+{
+    Straight,
+    StopAndRetreat,
+    FreeDirection,
+    HomingToPlayer,
+    BossLike
+}

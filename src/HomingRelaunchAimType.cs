@@ -1,0 +1,5 @@
+public enum HomingRelaunchAimType
+{
+    FixedDirection,
+    AimToPlayer
+}

@@ -1,0 +1,5 @@
+public enum IrregularFanDirection
+{
+    LeftToRight,
+    RightToLeft
+}
