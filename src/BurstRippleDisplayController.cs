@@ -237,7 +237,7 @@ public class BurstRippleDisplayController : MonoBehaviour
                 Mathf.SmoothStep(0f, 1f, Mathf.Clamp01(normalizedProgress / 0.12f));
 
             float fadeOut =
-                1f - Mathf.SmoothStep(0.7f, 1f, normalizedProgress);
+                1f - Mathf.SmoothStep(0f, 1f, Mathf.Clamp01((normalizedProgress - 0.7f) / 0.3f));
 
             float currentStrength =
                 safeStrength * fadeIn * fadeOut;

@@ -28,6 +28,14 @@ namespace UnityEngine
         /// <summary>Every log line since the last Reset.</summary>
         public static readonly List<string> Log = new List<string>();
 
+        /// <summary>The name of every clip played (Play or PlayOneShot) since the last Reset, in order.</summary>
+        public static readonly List<string> Sounds = new List<string>();
+
+        static EngineHost()
+        {
+            AudioSource.Played += (source, clip) => Sounds.Add(clip != null ? clip.name : "none");
+        }
+
         public static bool QuitRequested
         {
             get { return Application.QuitRequested; }
@@ -60,6 +68,7 @@ namespace UnityEngine
             coroutines.Clear();
             contacts.Clear();
             Log.Clear();
+            Sounds.Clear();
             sceneLoaded = false;
             frameIndex = 0;
             Time.Reset();
@@ -153,6 +162,18 @@ namespace UnityEngine
 
             button.onClick.Invoke();
             return true;
+        }
+
+        /// <summary>The float values set on a material, as "name value" pairs (empty when none).</summary>
+        public static string MaterialFloats(Material material)
+        {
+            var values = new List<string>();
+            foreach (KeyValuePair<int, float> pair in material.Floats)
+            {
+                values.Add(Shader.NameOf(pair.Key) + " " + pair.Value.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture));
+            }
+
+            return string.Join(", ", values);
         }
 
         public static void Focus(bool hasFocus)

@@ -51,6 +51,11 @@ namespace UnityEngine
             return vectors.TryGetValue(nameID, out value);
         }
 
+        internal IEnumerable<KeyValuePair<int, float>> Floats
+        {
+            get { return floats; }
+        }
+
         // Instantiate(material) makes a copy through this hook, named as the engine names clones.
         protected internal override Object CloneAsset()
         {

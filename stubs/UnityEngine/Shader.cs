@@ -27,5 +27,22 @@ namespace UnityEngine
                 return id;
             }
         }
+
+        // For the host: the property name of an id.
+        internal static string NameOf(int id)
+        {
+            lock (propertyIds)
+            {
+                foreach (KeyValuePair<string, int> pair in propertyIds)
+                {
+                    if (pair.Value == id)
+                    {
+                        return pair.Key;
+                    }
+                }
+
+                return "#" + id;
+            }
+        }
     }
 }
