@@ -178,7 +178,7 @@ namespace UnityEngine
 
         public static void Focus(bool hasFocus)
         {
-            foreach (MonoBehaviour behaviour in ActiveBehaviours())
+            foreach (MonoBehaviour behaviour in EnabledOnActiveObjects<MonoBehaviour>())
             {
                 Send(behaviour, "OnApplicationFocus", hasFocus);
             }
@@ -207,7 +207,7 @@ namespace UnityEngine
             Gamepad.HostBeginFrame();
             Time.scaledTime += Time.deltaTime;
 
-            foreach (MonoBehaviour behaviour in ActiveBehaviours())
+            foreach (MonoBehaviour behaviour in EnabledOnActiveObjects<MonoBehaviour>())
             {
                 if (!behaviour.started && behaviour.awoken && IsRunning(behaviour))
                 {
@@ -236,24 +236,25 @@ namespace UnityEngine
             Gamepad.HostEndFrame();
         }
 
-        private static List<MonoBehaviour> ActiveBehaviours()
+        /// <summary>The enabled components of type T on the active scene objects, in creation order.</summary>
+        private static List<T> EnabledOnActiveObjects<T>() where T : Behaviour
         {
-            var behaviours = new List<MonoBehaviour>();
+            var found = new List<T>();
             foreach (GameObject gameObject in allObjects)
             {
                 if (gameObject.InScene && gameObject.activeInHierarchy)
                 {
                     foreach (Component component in gameObject.components)
                     {
-                        if (component is MonoBehaviour behaviour && behaviour.enabledValue)
+                        if (component is T behaviour && behaviour.enabledValue)
                         {
-                            behaviours.Add(behaviour);
+                            found.Add(behaviour);
                         }
                     }
                 }
             }
 
-            return behaviours;
+            return found;
         }
 
         private static bool IsRunning(MonoBehaviour behaviour)
@@ -263,7 +264,7 @@ namespace UnityEngine
 
         private static void SendToRunning(string method)
         {
-            foreach (MonoBehaviour behaviour in ActiveBehaviours())
+            foreach (MonoBehaviour behaviour in EnabledOnActiveObjects<MonoBehaviour>())
             {
                 if (behaviour.started && IsRunning(behaviour))
                 {
@@ -466,21 +467,7 @@ namespace UnityEngine
         /// <summary>The 2D trigger step: enter, stay and exit messages for overlapping colliders.</summary>
         private static void StepTriggers()
         {
-            var colliders = new List<Collider2D>();
-            foreach (GameObject gameObject in allObjects)
-            {
-                if (gameObject.InScene && gameObject.activeInHierarchy)
-                {
-                    foreach (Component component in gameObject.components)
-                    {
-                        if (component is Collider2D collider && collider.enabled)
-                        {
-                            colliders.Add(collider);
-                        }
-                    }
-                }
-            }
-
+            List<Collider2D> colliders = EnabledOnActiveObjects<Collider2D>();
             var touching = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < colliders.Count; i++)
             {

@@ -7,11 +7,6 @@ using Xunit;
 /// <summary>Jobs 12-16 of jobs.md (burst, boss, clear, game over), then the rules they rest on.</summary>
 public class BurstAndClearJobTests
 {
-    private static string Text(string name)
-    {
-        return GameObject.Find(name).GetComponent<TMP_Text>().text;
-    }
-
     /// <summary>From the start with the spawn schedule off, so no enemy interferes.</summary>
     private static BurstAttackManager StartQuietGame()
     {
@@ -62,8 +57,8 @@ public class BurstAndClearJobTests
         Assert.Equal(0, bullets.GetActiveCount());
         Assert.Equal(0.35f, Time.timeScale, 3);
         Assert.Contains("voice_burst_attack", EngineHost.Sounds);
-        Assert.Equal("BURST 2", Text("BurstText"));
-        Assert.Equal("BA 10", Text("BurstModeText"));
+        Assert.Equal("BURST 2", Play.Text("BurstText"));
+        Assert.Equal("BA 10", Play.Text("BurstModeText"));
         EngineHost.Step(6);
         string ripple = EngineHost.MaterialFloats(GameObject.Find("GameDisplay").GetComponent<RawImage>().material) + ",";
         Assert.Contains("_RippleStrength", ripple);
@@ -79,8 +74,8 @@ public class BurstAndClearJobTests
         Assert.Equal(3f, burst.ScoreMultiplier);
         Assert.Equal(0, bullets.GetActiveCount());
         Assert.Contains("voice_super_burst_attack", EngineHost.Sounds);
-        Assert.Equal("BURST 1", Text("BurstText"));
-        Assert.Equal("SBA 10", Text("BurstModeText"));
+        Assert.Equal("BURST 1", Play.Text("BurstText"));
+        Assert.Equal("SBA 10", Play.Text("BurstModeText"));
 
         Play.Seconds(10.5f);
         Assert.Equal(BurstAttackMode.None, burst.CurrentMode);
@@ -108,7 +103,7 @@ public class BurstAndClearJobTests
         Assert.Equal(GameState.StageClear, Play.State);
         Assert.Equal(10, EngineHost.Log.FindAll(line => line.Contains("Explosion effect spawned")).Count);
         Assert.Equal(5, EngineHost.Log.FindAll(line => line.Contains("Destroy SE played. Type: Big")).Count);
-        Assert.Equal("TIME BONUS 030000", Text("TimeBonus"));
+        Assert.Equal("TIME BONUS 030000", Play.Text("TimeBonus"));
     }
 
     [Fact]
@@ -121,9 +116,9 @@ public class BurstAndClearJobTests
         Play.Seconds(1f);
 
         Assert.False(StageClearBonusManager.Instance.LastClearWasBossDefeat);
-        Assert.Equal("STAGE 1 CLEAR", Text("StageClearTitle"));
-        Assert.Equal("SCORE 000000500", Text("Score"));
-        Assert.Equal("TIME BONUS 000000", Text("TimeBonus"));
+        Assert.Equal("STAGE 1 CLEAR", Play.Text("StageClearTitle"));
+        Assert.Equal("SCORE 000000500", Play.Text("Score"));
+        Assert.Equal("TIME BONUS 000000", Play.Text("TimeBonus"));
         Assert.Equal(500, Play.Get<ScoreManager>().CurrentScore);
         Assert.Contains("bgm_stage_clear", EngineHost.Sounds);
     }
@@ -160,8 +155,8 @@ public class BurstAndClearJobTests
 
         LoseAllLives();
         Assert.Equal(GameState.GameOver, Play.State);
-        Assert.Equal("SCORE    001000000", Text("Score"));
-        Assert.Equal("HI SCORE 001000000", Text("HighScore"));
+        Assert.Equal("SCORE    001000000", Play.Text("Score"));
+        Assert.Equal("HI SCORE 001000000", Play.Text("HighScore"));
         Assert.NotNull(GameObject.Find("NewRecord"));
         Assert.Contains("=1000000", File.ReadAllText(Play.PrefsPath));
 
@@ -210,7 +205,7 @@ public class BurstAndClearJobTests
 
         Assert.Equal(GameState.StageClear, Play.State);
         Assert.Equal(0, StageClearBonusManager.Instance.LastTimeBonus);
-        Assert.Equal("TIME BONUS 000000", Text("TimeBonus"));
+        Assert.Equal("TIME BONUS 000000", Play.Text("TimeBonus"));
     }
 
     [Fact]
@@ -242,7 +237,7 @@ public class BurstAndClearJobTests
 
         LoseAllLives();
 
-        Assert.Equal("HI SCORE 000995000", Text("HighScore"));
+        Assert.Equal("HI SCORE 000995000", Play.Text("HighScore"));
         Assert.Null(GameObject.Find("NewRecord"));
         Assert.False(File.Exists(Play.PrefsPath));
     }

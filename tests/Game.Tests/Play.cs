@@ -20,11 +20,22 @@ internal static class Play
     public static void StartGame()
     {
         Build();
-        EngineHost.Step(2);
-        EngineHost.Click("Window800");
-        EngineHost.Step(2);
+        PickWindow();
         EngineHost.Press(KeyCode.Return);
         Seconds(1f);
+    }
+
+    public static void PickWindow()
+    {
+        EngineHost.Step(2);
+        EngineHost.Click("Window800");
+        EngineHost.Step(3);
+    }
+
+    /// <summary>The content of the text on the active object of that name.</summary>
+    public static string Text(string name)
+    {
+        return GameObject.Find(name).GetComponent<TMPro.TMP_Text>().text;
     }
 
     public static void Seconds(float seconds)

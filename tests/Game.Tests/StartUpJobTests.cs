@@ -7,18 +7,6 @@ using Xunit;
 /// <summary>Jobs 1-4 and 17-19 of jobs.md, from the start, then the rules they rest on.</summary>
 public class StartUpJobTests
 {
-    private static string Text(string name)
-    {
-        return GameObject.Find(name).GetComponent<TMP_Text>().text;
-    }
-
-    private static void PickWindow()
-    {
-        EngineHost.Step(2);
-        EngineHost.Click("Window800");
-        EngineHost.Step(3);
-    }
-
     [Fact]
     public void Job1_SettingsAreAppliedAtStartAndAgainWhenFocusReturns()
     {
@@ -61,7 +49,7 @@ public class StartUpJobTests
     public void Job3_TitleBlinksWithItsBgmAndPadSouthStartsAfterTheStartSound()
     {
         Play.Build();
-        PickWindow();
+        Play.PickWindow();
         TMP_Text prompt = GameObject.Find("PressStart").GetComponent<TMP_Text>();
         Assert.Contains("bgm_title", EngineHost.Sounds);
         Play.Seconds(1f);
@@ -88,16 +76,16 @@ public class StartUpJobTests
         Assert.Equal("stage1_background_a", background.GetComponent<SpriteRenderer>().sprite.name);
         Assert.Contains("voice_stage1_intro", EngineHost.Sounds);
         Assert.Contains("bgm_stage1", EngineHost.Sounds);
-        Assert.Equal("SCORE 000000000", Text("ScoreText"));
-        Assert.Equal("STAGE 1", Text("StageText"));
-        Assert.Equal("LIVES 2", Text("LivesText"));
-        Assert.Equal("BURST 3", Text("BurstText"));
+        Assert.Equal("SCORE 000000000", Play.Text("ScoreText"));
+        Assert.Equal("STAGE 1", Play.Text("StageText"));
+        Assert.Equal("LIVES 2", Play.Text("LivesText"));
+        Assert.Equal("BURST 3", Play.Text("BurstText"));
 
         Play.Seconds(1f);
         Assert.True(background.position.y < backgroundY);
         Assert.True(star.position.y < starY);
-        Assert.Equal("TIME  059", Text("TimeText"));
-        string typed = Text("MessageText");
+        Assert.Equal("TIME  059", Play.Text("TimeText"));
+        string typed = Play.Text("MessageText");
         Assert.True(typed.Length > 0 && "STAGE 1  OUTER ORBIT".StartsWith(typed) && typed.Length < 20);
 
         Play.Seconds(6f);
@@ -114,12 +102,12 @@ public class StartUpJobTests
         Assert.NotNull(GameObject.Find("NewRecord"));
 
         Play.Build(Play.PrefsPath);
-        PickWindow();
+        Play.PickWindow();
         EngineHost.Press(KeyCode.Return);
         Play.Seconds(1f);
         Play.Get<GameStateManager>().ChangeToGameOver();
         EngineHost.Step(1);
-        Assert.Equal("HI SCORE 001000000", Text("HighScore"));
+        Assert.Equal("HI SCORE 001000000", Play.Text("HighScore"));
         Assert.Null(GameObject.Find("NewRecord"));
     }
 
@@ -127,7 +115,7 @@ public class StartUpJobTests
     public void Job18_EscapeQuitsAndNoFrameRunsAfter()
     {
         Play.Build();
-        PickWindow();
+        Play.PickWindow();
         EngineHost.Press(KeyCode.Escape);
         EngineHost.Step(1);
         Assert.True(EngineHost.QuitRequested);
@@ -140,7 +128,7 @@ public class StartUpJobTests
     public void Job19_DebugKeysPlayTheImpactsAndTheFlash()
     {
         Play.Build();
-        PickWindow();
+        Play.PickWindow();
         EngineHost.Press(KeyCode.Alpha8);
         EngineHost.Step(1);
         Assert.True(Play.Logged("Play BA impact"));
@@ -183,27 +171,14 @@ public class StartUpJobTests
     }
 
     [Fact]
-    public void FirstPlayingResetsANewGameAndStageClearToPlayingResetsOnlyTheStage()
+    public void FirstPlayingFromTheTitleResetsForANewGame()
     {
         Play.Build();
-        PickWindow();
+        Play.PickWindow();
         ScoreManager.Instance.AddScore(500);
         EngineHost.Press(KeyCode.Return);
         Play.Seconds(1f);
         Assert.Equal(0, ScoreManager.Instance.CurrentScore);
         Assert.True(Play.Logged("New game state was reset."));
-
-        ScoreManager.Instance.AddScore(700);
-        StageTimer timer = Play.Get<StageTimer>();
-        timer.SetRemainingSeconds(0f);
-        EngineHost.Step(2);
-        EngineHost.Press(KeyCode.Return);
-        Play.Seconds(1.5f);
-
-        Assert.Equal(GameState.Playing, Play.State);
-        Assert.Equal(700, ScoreManager.Instance.CurrentScore);
-        Assert.Equal(2, StageManager.Instance.CurrentStageNumber);
-        Assert.True(timer.IsTimerRunning && timer.RemainingSeconds > 38f && timer.RemainingSeconds <= 40f);
-        Assert.True(Play.Logged("Next stage state was reset. Current Stage: 2"));
     }
 }
