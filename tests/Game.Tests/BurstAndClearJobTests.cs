@@ -115,6 +115,8 @@ public class BurstAndClearJobTests
         TimeUp();
         Play.Seconds(1f);
 
+        Assert.True(Play.Get<StageTimer>().IsTimeUp);
+        Assert.Equal(GameState.StageClear, Play.State);
         Assert.False(StageClearBonusManager.Instance.LastClearWasBossDefeat);
         Assert.Equal("STAGE 1 CLEAR", Play.Text("StageClearTitle"));
         Assert.Equal("SCORE 000000500", Play.Text("Score"));

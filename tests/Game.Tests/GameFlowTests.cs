@@ -20,17 +20,4 @@ public class GameFlowTests
         Assert.True(Play.Get<StageTimer>().IsTimerRunning);
         Assert.True(Play.Get<SpawnManager>().IsSpawningEnabled);
     }
-
-    [Fact]
-    public void TimerRunningOutClearsTheStage()
-    {
-        Play.StartGame();
-        StageTimer timer = Play.Get<StageTimer>();
-        timer.SetRemainingSeconds(0.5f);
-
-        Play.Seconds(1f);
-
-        Assert.True(timer.IsTimeUp);
-        Assert.Equal(GameState.StageClear, Play.State);
-    }
 }
