@@ -345,6 +345,12 @@ public class BossDefeatSequenceController : MonoBehaviour
             return;
         }
 
+        // A game over during the delay stays a game over.
+        if (gameStateManager.CurrentState != GameState.Playing)
+        {
+            return;
+        }
+
         if (logBossDefeatSequence)
         {
             Debug.Log(

@@ -211,6 +211,27 @@ public class BurstAndClearJobTests
     }
 
     [Fact]
+    public void LastLifeLostDuringTheBossSequenceStaysAGameOverAfterTheDelay()
+    {
+        StartQuietGame();
+        PlayerHealth player = Play.Get<PlayerHealth>();
+        while (player.CurrentLives > 0)
+        {
+            player.TryTakeHit("test");
+            Play.Seconds(2.3f);
+        }
+
+        Enemy boss = SpawnBoss();
+        boss.TakeDamage(boss.CurrentHitPoint);
+        Play.Seconds(0.5f);
+        Assert.True(player.TryTakeHit("test"));
+        Play.Seconds(2.5f);
+
+        Assert.Equal(GameState.GameOver, Play.State);
+        Assert.False(Play.Logged("StageClear starts now"));
+    }
+
+    [Fact]
     public void FinalStageClearAutoProceedsToTitleOrInDemoModeToGameOver()
     {
         foreach (bool demo in new[] { false, true })
