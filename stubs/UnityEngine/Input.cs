@@ -34,6 +34,7 @@ namespace UnityEngine
         {
             held.Remove(key);
             queuedPresses.Remove(key);
+            down.Remove(key);
         }
 
         // Down for exactly the next frame, then up again.
