@@ -71,6 +71,8 @@ namespace UnityEngine
             Sounds.Clear();
             sceneLoaded = false;
             frameIndex = 0;
+            Graphics.BlitCount = 0;
+            Graphics.LastBlitMaterial = null;
             Time.Reset();
             Input.HostReset();
             Gamepad.HostReset();
@@ -162,6 +164,18 @@ namespace UnityEngine
 
             button.onClick.Invoke();
             return true;
+        }
+
+        /// <summary>How many Graphics.Blit calls ran since the last Reset.</summary>
+        public static int BlitCount
+        {
+            get { return Graphics.BlitCount; }
+        }
+
+        /// <summary>The material of the last Graphics.Blit; null for a plain copy.</summary>
+        public static Material LastBlitMaterial
+        {
+            get { return Graphics.LastBlitMaterial; }
         }
 
         /// <summary>The float values set on a material, as "name value" pairs (empty when none).</summary>
