@@ -73,6 +73,7 @@ public class EnemyBullet : MonoBehaviour
     private EnemyBulletVariant burstSplitChildBulletVariant;
     private EnemyBulletPool ownerPool;
 
+    private float defaultSpeed;
     private Color defaultColor = Color.white;
     private Sprite defaultSprite;
     private Vector3 defaultVisualScale = Vector3.one;
@@ -169,7 +170,7 @@ public class EnemyBullet : MonoBehaviour
     // 기존 호출 호환용. speed 인스펙터값을 사용한다.
     public void Launch(Vector3 startPosition, Vector3 direction)
     {
-        Launch(startPosition, direction, speed);
+        Launch(startPosition, direction, defaultSpeed);
     }
 
     public void LaunchPauseThenHoming(
@@ -482,6 +483,8 @@ public class EnemyBullet : MonoBehaviour
             defaultColliderRadius = circleCollider.radius;
         }
 
+        // Every Launch overwrites speed, so the two-argument Launch reads this inspector value.
+        defaultSpeed = speed;
         defaultRotateVisual = rotateVisual;
         defaultRotateSpeedDegrees = rotateSpeedDegrees;
         defaultAlignVisualToDirection = alignVisualToDirection;

@@ -46,10 +46,11 @@ public class ExplosionEffect : MonoBehaviour
     public void Play(Vector3 worldPosition)
     {
         transform.position = worldPosition;
-        ResetEffect();
+        // Enabling first lets Awake capture the prefab scale on a never-active instance.
         // ResetEffect also runs in OnEnable, so enabling the object through Play resets it twice
         // without any harm.
         gameObject.SetActive(true);
+        ResetEffect();
     }
 
     private void ResetEffect()

@@ -34,8 +34,9 @@ public class HitEffect : MonoBehaviour
     public void Play(Vector3 worldPosition)
     {
         transform.position = worldPosition;
-        ResetEffect();
+        // Enabling first lets Awake capture the prefab scale on a never-active instance.
         gameObject.SetActive(true);
+        ResetEffect();
     }
 
     private void ResetEffect()

@@ -44,6 +44,15 @@ public class PlayerAndEnemyJobTests
         return enemy.GetComponents<EnemyShooter>().Select(shooter => shooter.enabled).ToArray();
     }
 
+    /// <summary>An effect prefab saved inactive at scale 2, so its first clone is played before its Awake.</summary>
+    private static T InactivePrefab<T>() where T : Component
+    {
+        GameObject prefab = EngineHost.CreatePrefab(typeof(T).Name);
+        prefab.transform.localScale = new Vector3(2f, 2f, 1f);
+        prefab.SetActive(false);
+        return prefab.AddComponent<T>();
+    }
+
     /// <summary>One press of Z: the angles (degrees from up, + toward -x) of the set it fires; then waits it out.</summary>
     private static float[] FireOneSet()
     {
@@ -277,6 +286,26 @@ public class PlayerAndEnemyJobTests
         Play.Seconds(1.2f);
         Assert.False(health.IsInvincible);
         Assert.True(visual.enabled);
+    }
+
+    [Fact]
+    public void ReusedBulletsAndFirstPlayedEffectsStartFromTheirPrefabValues()
+    {
+        Play.StartGame();
+        Play.Get<SpawnManager>().SetSpawningEnabled(false);
+        EnemyBullet bullet = Play.Get<EnemyBulletPool>().Spawn(new Vector3(0f, 8f, 0f), Vector3.down, 3f);
+        bullet.gameObject.SetActive(false);
+        bullet.Launch(new Vector3(0f, 8f, 0f), Vector3.down);
+        Play.Seconds(0.5f);
+        Assert.Equal(3f, bullet.transform.position.y, 3);
+
+        ExplosionEffect explosion = Object.Instantiate(InactivePrefab<ExplosionEffect>());
+        explosion.Play(Vector3.zero);
+        HitEffect hit = Object.Instantiate(InactivePrefab<HitEffect>());
+        hit.Play(Vector3.zero);
+        EngineHost.Step(1);
+        Assert.Equal(1f, explosion.transform.localScale.x, 3);
+        Assert.Equal(2f, hit.transform.localScale.x, 3);
     }
 
     [Fact]
