@@ -202,7 +202,8 @@ public class EnemyShooter : MonoBehaviour
     {
         if (burstCoroutine != null)
         {
-            StopCoroutine(burstCoroutine);
+            // Stops the irregular fan's way coroutines along with the burst.
+            StopAllCoroutines();
             burstCoroutine = null;
         }
 
@@ -358,9 +359,8 @@ public class EnemyShooter : MonoBehaviour
                 sequenceIndex,
                 wayCount
             );
-            // Each way runs as its own coroutine, so the ways overlap in time. These child
-            // coroutines are not stored, so StopBurstCoroutine cannot stop them, and they keep
-            // firing after a reset or after the gun is disabled.
+            // Each way runs as its own coroutine, so the ways overlap in time. StopBurstCoroutine
+            // stops them along with the burst.
             StartCoroutine(
                 FireIrregularFanWayRepeatRoutine(
                     wayIndex,

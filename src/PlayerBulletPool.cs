@@ -93,6 +93,11 @@ public class PlayerBulletPool : MonoBehaviour
     {
         result.Clear();
 
+        if (count <= 0)
+        {
+            return true;
+        }
+
         if (GetAvailableCount() < count)
         {
             return false;

@@ -51,7 +51,7 @@ public class SpawnEntry
     /// direction falls back to down because normalizing zero gives zero and the enemy would not
     /// move.
     /// </summary>
-    private void OnValidate()
+    public void OnValidate()
     {
         if (spawnTimeSeconds < 0f)
         {

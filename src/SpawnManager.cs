@@ -461,8 +461,9 @@ public class SpawnManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Fires for every Boss-category spawn, so a second boss in the same schedule restarts the
-    /// fade. The clip may be null when no StageManager or stage data is found.
+    /// Fires for every Boss-category spawn while fadeOutBgmOnBossSpawn is on, so a second boss in
+    /// the same schedule restarts the fade. The clip may be null when no StageManager or stage
+    /// data is found.
     /// </summary>
     private void HandleBossSpawnBgm(EnemyData enemyData)
     {
@@ -476,6 +477,11 @@ public class SpawnManager : MonoBehaviour
             return;
         }
 
+        if (!fadeOutBgmOnBossSpawn)
+        {
+            return;
+        }
+
         if (AudioManager.Instance == null)
         {
             return;
@@ -483,8 +489,11 @@ public class SpawnManager : MonoBehaviour
 
         AudioClip bossBgmClip = GetCurrentStageBossBgmClip();
 
-        // fadeOutBgmOnBossSpawn and logBossBgmFadeOut are not read here; only the fade length is
-        // passed.
+        if (logBossBgmFadeOut)
+        {
+            Debug.Log($"SpawnManager: Boss spawned. BGM fade out started. FadeOutSeconds: {bossBgmFadeOutSeconds:F2}");
+        }
+
         AudioManager.Instance.FadeOutStageBgmAndPlayBossBgm(
             bossBgmClip,
             bossBgmFadeOutSeconds);

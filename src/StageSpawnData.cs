@@ -28,6 +28,12 @@ public class StageSpawnData : ScriptableObject
             spawnEntries = new List<SpawnEntry>();
         }
 
+        // The engine calls OnValidate only on the asset, so each entry is clamped from here.
+        foreach (SpawnEntry entry in spawnEntries)
+        {
+            entry?.OnValidate();
+        }
+
         // Keeps the list in ascending spawn time so readers can walk it in order; nulls go to the
         // end.
         spawnEntries.Sort((a, b) =>
