@@ -131,8 +131,7 @@ public class BurstFrameEffectController : MonoBehaviour
         blinkTimer += Time.deltaTime;
 
         Color frameColor = GetColorForMode(mode);
-        float alpha = CalculateBlinkAlpha();
-        frameColor.a = alpha;
+        frameColor.a = CalculateBlinkAlpha();
 
         SetFrameColor(frameColor);
     }

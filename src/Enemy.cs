@@ -412,9 +412,7 @@ public class Enemy : MonoBehaviour
     /// </summary>
     private Color GetCurrentScoreTextColor()
     {
-        BurstAttackMode currentBurstMode = GetCurrentBurstMode();
-
-        switch (currentBurstMode)
+        switch (GetCurrentBurstMode())
         {
             case BurstAttackMode.BurstAttack:
                 return burstAttackScoreTextColor;
@@ -439,7 +437,7 @@ public class Enemy : MonoBehaviour
             return 0;
         }
 
-        float normalized = 1f - ((float)AliveFrames / (float)bonusFrameLimit);
+        float normalized = 1f - ((float)AliveFrames / bonusFrameLimit);
         // The clamp keeps the bonus from going negative after the limit has passed.
         normalized = Mathf.Clamp01(normalized);
 

@@ -63,8 +63,7 @@ public class HudStageDisplay : MonoBehaviour
 
     public void ForceRefreshStageText() //現在のステージ番号に強制的に更新する
     {
-        int currentStageNumber = GetCurrentStageNumber();
-        SetStageText(currentStageNumber);   //SETTEXTというステージ番号を文字に変換して最終的に出力する関数に呼び出した値を渡す
+        SetStageText(GetCurrentStageNumber());   //SETTEXTというステージ番号を文字に変換して最終的に出力する関数に呼び出した値を渡す
     }
 
     private int GetCurrentStageNumber() //現在ステージのカウントを返す関数

@@ -146,7 +146,7 @@ public class ScreenFlashController : MonoBehaviour
 
         // The last frame maps to exactly 1. With 12 frames, frame 5 gives 5/11, about 0.45.
         return (float)currentFrame /
-            (float)(totalFrames - 1);
+            (totalFrames - 1);
     }
 
     private float CalculateFlashAlpha(
