@@ -82,7 +82,7 @@ public class GameOverCanvasController : MonoBehaviour
 
         bool isNewRecord = false;
         // Shown only when no high-score manager is found.
-        int displayHighScore = 995000;
+        int displayHighScore = HighScoreManager.DefaultHighScore;
 
         if (highScoreManager != null)
         {
