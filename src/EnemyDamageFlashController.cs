@@ -19,7 +19,7 @@ using UnityEngine;
 ///   lowHpFlashIntervalFrames   : 低HP時 明滅間隔
 ///
 /// 【使い方】
-/// EnemyPresenter から Configure と SetLowHpActive / PlayDamageFlash を呼び出す。
+/// Enemy から Configure と SetLowHpActive / PlayDamageFlash を呼び出す。
 /// </summary>
 public class EnemyDamageFlashController : MonoBehaviour
 {
@@ -45,7 +45,7 @@ public class EnemyDamageFlashController : MonoBehaviour
     private bool lowHpFlashColorOn;
 
     /// <summary>
-    /// Presenter から敵の被弾演出・低HP演出設定を適用する。
+    /// Enemy から敵の被弾演出・低HP演出設定を適用する。
     /// </summary>
     public void Configure(
         bool newDamageFlashEnabled,
