@@ -19,7 +19,7 @@ using UnityEngine;
 ///   lowHpFlashIntervalFrames   : 低HP時 明滅間隔
 ///
 /// 【使い方】
-/// Enemy から Configure と SetLowHpActive / PlayDamageFlash を呼び出す。
+/// Enemy から Configure と UpdateHpRatio / PlayDamageFlash を呼び出す。
 /// </summary>
 public class EnemyDamageFlashController : MonoBehaviour
 {
